@@ -45,4 +45,26 @@ namespace D4BossHud
         public static void Set(string k, int v) { d[k] = v.ToString(); }
         public static void Set(string k, bool v) { d[k] = v ? "1" : "0"; }
     }
+
+    internal class Hud : Form
+    {
+        readonly EventDef[] ev = { new EventDef { Key = "WorldBoss", Name = "World Boss", Anchor = 1765900800, Period = 12600, Duration = 900, Accent = Color.OrangeRed, Alarm = true }, new EventDef { Key = "Helltide", Name = "Helltide", Period = 3600, Duration = 3300, Accent = Color.Crimson } };
+        long last = Now();
+        static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+        internal static string Row(EventDef e, long now) { long end = e.LastStart(now) + e.Duration; return (e.Alarm ? "* " : "  ") + e.Name + (now < end ? " ends in " : " in ") + TimeSpan.FromSeconds(now < end ? end - now : e.NextStart(now) - now).ToString(@"h\:mm\:ss"); }
+        internal static bool Ring(EventDef e, long prev, long now) { return e.Alarm && e.LastStart(now) > prev; }
+
+        public Hud()
+        {
+            Text = "D4BossHud"; TopMost = true; BackColor = Color.Black; StartPosition = FormStartPosition.Manual; ClientSize = new Size(220, 20 * ev.Length);
+            Location = new Point(Settings.GetInt("X", 100), Settings.GetInt("Y", 100));
+            foreach (EventDef e in ev) { e.Alarm = Settings.GetBool(e.Key, e.Alarm); }
+            Timer t = new Timer { Interval = 1000, Enabled = true };
+            t.Tick += (s, a) => { long now = Now(); foreach (EventDef e in ev) { if (Ring(e, last, now)) { System.Media.SystemSounds.Beep.Play(); } } last = now; Invalidate(); };
+            MouseClick += (s, a) => { int i = a.Y / 20; if (a.Button == MouseButtons.Left) { ev[i].Alarm = !ev[i].Alarm; Invalidate(); } };
+            FormClosing += (s, a) => { Settings.Set("X", Left); Settings.Set("Y", Top); foreach (EventDef e in ev) { Settings.Set(e.Key, e.Alarm); } Settings.Save(); };
+        }
+        protected override void OnPaint(PaintEventArgs p) { long now = Now(); for (int i = 0; i < ev.Length; i++) { TextRenderer.DrawText(p.Graphics, Row(ev[i], now), Font, new Point(4, 20 * i + 4), ev[i].Accent); } }
+        [STAThread] static void Main() { Settings.Load(); Application.Run(new Hud()); }
+    }
 }
